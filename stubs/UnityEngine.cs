@@ -83,7 +83,7 @@ namespace UnityEngine
         internal bool destroyed, prefab;
 
         // A prefab takes no part in the loop; Instantiate puts copies of it in the scene.
-        public GameObject(string name = "GameObject", bool prefab = false)
+        public GameObject(string name, bool prefab = false)
         {
             this.name = name;
             this.prefab = prefab;
