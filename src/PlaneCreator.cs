@@ -47,6 +47,8 @@ public class PlaneCreator : MonoBehaviour
     }
 
     public void destroyPlanes () {
+        // stop growing the old tree, whose planes are destroyed below
+        StopAllCoroutines();
         foreach (GameObject plane_child in plane_children) {
             Destroy(plane_child);
         }

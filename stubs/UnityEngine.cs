@@ -134,7 +134,8 @@ namespace UnityEngine
         // Unity calls a script's Start, Update and OnTriggerStay by name, private or not.
         internal void Call(string method, params object[] args) => GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, args);
 
-        public void StartCoroutine(IEnumerator routine) => PlayerLoop.Step(routine);
+        public void StartCoroutine(IEnumerator routine) => PlayerLoop.Step(this, routine);
+        public void StopAllCoroutines() => PlayerLoop.routines.RemoveAll(r => r.owner == this);
         public void InvokeRepeating(string method, float time, float repeatRate) => StartCoroutine(Repeat(method, time, repeatRate));
 
         IEnumerator Repeat(string method, float time, float repeatRate)
@@ -204,7 +205,7 @@ namespace UnityEngine
         public const float deltaTime = 0.02f;
         public static float time;
         internal static List<GameObject> objects = new();
-        static List<(IEnumerator routine, float due)> routines = new();
+        internal static List<(MonoBehaviour owner, IEnumerator routine, float due)> routines = new();
 
         // Empties the scene for a new one.
         public static void Clear()
@@ -218,10 +219,10 @@ namespace UnityEngine
         internal static List<T> All<T>() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
 
         // Runs a coroutine up to its next yield.
-        internal static void Step(IEnumerator routine)
+        internal static void Step(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine.MoveNext()) {
-                routines.Add((routine, time + ((routine.Current as WaitForSeconds)?.seconds ?? 0)));
+                routines.Add((owner, routine, time + ((routine.Current as WaitForSeconds)?.seconds ?? 0)));
             }
         }
 
@@ -248,7 +249,7 @@ namespace UnityEngine
             }
             foreach (var r in routines.ToArray().Where(r => r.due <= time)) {
                 routines.Remove(r);
-                Step(r.routine);
+                Step(r.owner, r.routine);
             }
             Input.pressed.Clear();
             time += deltaTime;
