@@ -26,7 +26,7 @@ public class PlaneCreator : MonoBehaviour
     private int MAX_ITERATIONS = 3;
 
     private Vector3[] child_offsets = {new Vector3(-1, -1, 0), new Vector3(1, -1, 0), new Vector3(0, -1, -1), new Vector3(0, -1, 1)};
-    private Vector3[] child_offsets2 = {new Vector3(-1, -1, -1), new Vector3(1, -1, 1),new Vector3(1, -1, -1), new Vector3(-1, -1, 1)};
+    private Vector3[] diagonal_child_offsets = {new Vector3(-1, -1, -1), new Vector3(1, -1, 1),new Vector3(1, -1, -1), new Vector3(-1, -1, 1)};
 
     public Color[] colors;
 
@@ -70,9 +70,9 @@ public class PlaneCreator : MonoBehaviour
         daddy_plane.GetComponent<Renderer>().material.color = basecolor;
         // hitPlane parses plane names as integer ids.
         daddy_plane.name = "0";
-        Vector3 v3 = Vector3.Scale(xyzLevel, xyzInc);
-        daddy_plane.transform.position = v3;
-        existingXYZ.Add(v3);
+        Vector3 root_position = Vector3.Scale(xyzLevel, xyzInc);
+        daddy_plane.transform.position = root_position;
+        existingXYZ.Add(root_position);
         plane_children.Add(daddy_plane);
 
         // vary the skew based on cardinality
@@ -125,7 +125,7 @@ public class PlaneCreator : MonoBehaviour
                 if (curr_iteration % 2 != 0) {
                     child_offset = child_offsets[i] + skew;
                 } else {
-                    child_offset = child_offsets2[i] + skew;
+                    child_offset = diagonal_child_offsets[i] + skew;
                 }
 
                 // The count is read before adding, so the name is the index this plane takes in
@@ -140,15 +140,15 @@ public class PlaneCreator : MonoBehaviour
                 child_plane.transform.parent = parent.transform;
                 child_plane.transform.localPosition = newvec;
 
-                Vector3 transform = child_plane.transform.position;
+                Vector3 child_position = child_plane.transform.position;
 
                 // A child landing on a spot already taken is dropped and grows no subtree.
-                if (child_plane.transform.position == daddy_plane.transform.position || existingXYZ.Contains(transform)) {
+                if (child_plane.transform.position == daddy_plane.transform.position || existingXYZ.Contains(child_position)) {
                     Destroy(child_plane);
                     continue;
                 }
                 else {
-                    existingXYZ.Add(transform);
+                    existingXYZ.Add(child_position);
                     plane_children.Add(child_plane);
                 }
 
