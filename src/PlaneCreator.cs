@@ -94,9 +94,7 @@ public class PlaneCreator : MonoBehaviour
     }
 
     private Vector3 ModifyScale(Vector3 xyzInc, Vector3 xyzLevel) {
-        float originalX = Mathf.Abs(xyzLevel.x);
         float originalY = Mathf.Abs(xyzLevel.y);
-        float originalZ = Mathf.Abs(xyzLevel.z);
 
         Vector3 newVec = xyzInc;
 
@@ -130,7 +128,7 @@ public class PlaneCreator : MonoBehaviour
 
                 // The count is read before adding, so the name is the index this plane takes in
                 // plane_children if kept.
-                child_plane.name = (plane_children.Count).ToString();
+                child_plane.name = plane_children.Count.ToString();
 
                 Vector3 adjustedXYZInc = ModifyScale(xyzInc, xyzLevel);
 
