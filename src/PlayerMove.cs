@@ -73,8 +73,8 @@ public class PlayerMove : MonoBehaviour
             // zero increment or scale component yields infinity or NaN.
             this.posdiffscaled = new Vector3(posdiff.x/(pc.xyzInc.x * this.pc.transform.localScale.x), posdiff.y/(pc.xyzInc.y * this.pc.transform.localScale.y), posdiff.z/(pc.xyzInc.z * this.pc.transform.localScale.z));
             this.posdiffinc = posdiff.magnitude/pc.xyzInc.magnitude;
-            Color yourColor = pc.daddy_plane.GetComponent<Renderer>().material.color;
-            this.pc.createPlanes(posdiffscaled,yourColor);
+            Color planeColor = pc.daddy_plane.GetComponent<Renderer>().material.color;
+            this.pc.createPlanes(posdiffscaled,planeColor);
             cam.GetComponent<RainbowMoad>().SetColor(Color.white);
             this.sc.reset_synth();
             return;
@@ -89,9 +89,9 @@ public class PlayerMove : MonoBehaviour
             this.posdiffscaled = new Vector3(posdiff.x/(pc.xyzInc.x * this.pc.transform.localScale.x), posdiff.y/(pc.xyzInc.y * this.pc.transform.localScale.y), posdiff.z/(pc.xyzInc.z * this.pc.transform.localScale.z));
             this.posdiffinc = posdiff.magnitude/pc.xyzInc.magnitude;
 
-            Color yourColor = collisionObject.GetComponent<Renderer>().material.color;
-            this.pc.createPlanes(posdiffscaled,yourColor);
-            cam.GetComponent<RainbowMoad>().SetColor(yourColor);
+            Color planeColor = collisionObject.GetComponent<Renderer>().material.color;
+            this.pc.createPlanes(posdiffscaled,planeColor);
+            cam.GetComponent<RainbowMoad>().SetColor(planeColor);
         }
         
         // Hiding the mesh leaves the collider active, so the trigger keeps firing.
